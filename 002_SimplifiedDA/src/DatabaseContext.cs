@@ -253,6 +253,7 @@ namespace SimplifiedDA
 						}
 						else
 						{
+							il.Emit(OpCodes.Castclass, type);
 							il.Emit(OpCodes.Stind_Ref);
 						}
 

@@ -210,5 +210,17 @@ namespace nUnit
 				Assert.AreEqual(testValue, outStringValue);
 			}
 		}
+
+		[Test]
+		[ExpectedException(typeof(InvalidCastException), ExpectedMessage = "Unable to cast 'outValue' parameter. See Inner Exception for more details.")]
+		public void TestOut_NullString_Test()
+		{
+			using (DatabaseContext<IMockOutValues> c = new DatabaseContext<IMockOutValues>())
+			{
+				// The procedure copies NULL to the out value, which comes back as DBNull.
+				string outValue;
+				c.Execute.MockTestOutString(null, out outValue);
+			}
+		}
 	}
 }
