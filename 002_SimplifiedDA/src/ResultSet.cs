@@ -216,18 +216,18 @@ namespace SimplifiedDA
                         yield return record;
 
                     } while (_reader.Read());
+                }
 
-                    // Reaching the last result set disposes the reader; otherwise it is left
-                    // positioned on the next set for Next.
-                    if (!_reader.NextResult())
-                    {
-                        _reader.Dispose();
-                        _nextExists = false;
-                    }
-                    else
-                    {
-                        _nextExists = true;
-                    }
+                // Reaching the last result set disposes the reader; otherwise it is left
+                // positioned on the next set for Next.
+                if (!_reader.NextResult())
+                {
+                    _reader.Dispose();
+                    _nextExists = false;
+                }
+                else
+                {
+                    _nextExists = true;
                 }
             }
         }

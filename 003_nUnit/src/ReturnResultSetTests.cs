@@ -66,6 +66,11 @@ namespace nUnit
 			ResultSet<string> MockTest2ResultsOfStrings(string inValue1, string inValue2);
 
 			/// <summary>
+			/// With useNull true the procedure selects nothing, so the result has no rows.
+			/// </summary>
+			IEnumerable<bool> MockTestScalarBool(bool inValue, bool useNull);
+
+			/// <summary>
 			/// Three methods share the ReadData procedure so the same five rows can be checked
 			/// against a class, an interface and a renamed interface.
 			/// </summary>
@@ -161,6 +166,22 @@ namespace nUnit
 					// the post-increment moves the expected value after each row.
 					Assert.AreEqual(testValue++, item);
 				}
+			}
+		}
+
+		[Test]
+		public void Test_EmptyResultThenNextCall_Test()
+		{
+			using (DatabaseContext<IMock> c = new DatabaseContext<IMock>())
+			{
+				// Reading a result with no rows to its end must release the reader, or the next
+				// call on the same context finds the connection still in use.
+				List<bool> empty = new List<bool>(c.Execute.MockTestScalarBool(true, true));
+				Assert.AreEqual(0, empty.Count);
+
+				int outValue = 0;
+				List<int> l = new List<int>(c.Execute.MockTestOutInt(out outValue, 9));
+				Assert.AreEqual(9, l[0]);
 			}
 		}
 
