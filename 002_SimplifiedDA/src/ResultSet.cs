@@ -185,7 +185,7 @@ namespace SimplifiedDA
                         {
                             if (isPrimitiveStringType)
                             {
-                                string stringTemp = (string)values[0];
+                                string stringTemp = values[0] is DBNull ? null : (string)values[0];
                                 record = (T)(object)stringTemp;
                             }
                             else

@@ -115,6 +115,7 @@ namespace SimplifiedDA
                 else
                 {
                     returnValue = cmd.ExecuteScalar();
+                    if (returnValue is DBNull) returnValue = null;
                 }
 
                 #endregion
@@ -129,14 +130,13 @@ namespace SimplifiedDA
                     if (param.Direction == ParameterDirection.Output || param.Direction == ParameterDirection.InputOutput)
                     {
                         // XML output arrives as text and is handed back as the root element of a
-                        // freshly parsed document; a null or DBNull value fails the string cast
-                        // here.
+                        // freshly parsed document; a null or DBNull value gives a null element.
                         if (param.DbType == DbType.Xml)
                         {
                             #region XML param
 
                             XmlDocument doc = new XmlDocument();
-                            doc.LoadXml((string)param.Value);
+                            if (param.Value != null && !(param.Value is DBNull)) doc.LoadXml((string)param.Value);
                             parameters[i] = doc.DocumentElement;
 
                             #endregion

@@ -208,6 +208,10 @@ namespace nUnit
 				// Compares exact markup, so any change to attribute quoting or to the self-closing
 				// form would fail.
 				Assert.AreEqual(testValue, outStringValue);
+
+				// A NULL out value is handed back as a null node.
+				c.Execute.MockTestOutXml(null, out outValue);
+				Assert.IsNull(outValue);
 			}
 		}
 

@@ -204,6 +204,9 @@ namespace nUnit
 
 				// The procedure is expected to echo the input as exactly one row.
 				Assert.AreEqual(resultSetCount, resultCount);
+
+				// A NULL row is read as a null string.
+				CollectionAssert.AreEqual(new string[] { null }, new List<string>(c.Execute.MockTestOutString(null, out outValue)));
 			}
 		}
 

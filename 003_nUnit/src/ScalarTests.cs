@@ -19,6 +19,12 @@ namespace nUnit
 
 			[StoredProcedure(Name = "MockTestScalarBool")]
 			bool? MockTestScalarBoolNull(bool inValue, bool? useNull);
+
+			/// <summary>
+			/// With a null inValue the procedure selects NULL.
+			/// </summary>
+			[StoredProcedure(Name = "MockTestScalarBool")]
+			bool? MockTestScalarBoolNullValue(bool? inValue, bool useNull);
 		}
 
 		[Test]
@@ -36,6 +42,7 @@ namespace nUnit
 				//Test using executeResult as nullable-scaler
 				//false test will set useNull to false return resultset value which when set to True will always be Null per SP
 				Assert.IsFalse(c.Execute.MockTestScalarBoolNull(value, true).HasValue);
+				Assert.IsFalse(c.Execute.MockTestScalarBoolNullValue(null, false).HasValue);
 
 				//this should throw ExpectedExeption because of reading null
 				executeResult = c.Execute.MockTestScalarBool(value, true);
