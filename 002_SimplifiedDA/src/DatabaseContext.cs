@@ -313,7 +313,7 @@ namespace SimplifiedDA
 		private static readonly string _staticConnectionString;
 
 		private int _retValue;
-		void IDatabaseContext.SetProcedureReturnvalue(int value)
+		void IDatabaseContext.SetProcedureReturnValue(int value)
 		{
 			_retValue = value;
 		}

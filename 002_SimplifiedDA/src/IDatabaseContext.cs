@@ -14,6 +14,6 @@ namespace SimplifiedDA
 		/// <summary>
 		/// Stores the procedure's integer return value for ProcedureReturnValue.
 		/// </summary>
-		void SetProcedureReturnvalue(int value);
+		void SetProcedureReturnValue(int value);
 	}
 }

@@ -159,7 +159,7 @@ namespace SimplifiedDA
                 // returned to the caller.
                 if (returnParameter.Value != null)
                 {
-                    context.SetProcedureReturnvalue((int)returnParameter.Value);
+                    context.SetProcedureReturnValue((int)returnParameter.Value);
                 }
 
                 #endregion
