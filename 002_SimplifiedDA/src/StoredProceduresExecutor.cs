@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Reflection;
 using System.Xml;
 
 namespace SimplifiedDA
@@ -25,7 +24,7 @@ namespace SimplifiedDA
 
             // For a generic result this becomes the open definition, so the map lookup below is
             // keyed by IEnumerable<>, ResultSet<> or Nullable<>, not by the closed type.
-            Type iresultType = resultType;
+            Type resultTypeDefinition = resultType;
             bool isResultTypeGeneric = resultType.IsGenericType;
             bool isSelectResult = false;
             bool isIEnumerableResult = false;
@@ -33,10 +32,10 @@ namespace SimplifiedDA
 
             if (isResultTypeGeneric)
             {
-                iresultType = resultType.GetGenericTypeDefinition();
-                isIEnumerableResult = (iresultType == typeof(IEnumerable<>));
-                isNullableResult = (iresultType == typeof(Nullable<>));
-                isSelectResult = (iresultType == typeof(ResultSet<>));
+                resultTypeDefinition = resultType.GetGenericTypeDefinition();
+                isIEnumerableResult = (resultTypeDefinition == typeof(IEnumerable<>));
+                isNullableResult = (resultTypeDefinition == typeof(Nullable<>));
+                isSelectResult = (resultTypeDefinition == typeof(ResultSet<>));
             }
 
             #endregion
@@ -51,7 +50,7 @@ namespace SimplifiedDA
             // The signature must already be registered in context.Methods; the cached item
             // supplies the procedure name, parameter descriptions and column maps.
             var cacheItem = context.Methods[methodSignature];
-            Type check = typeof(DbColumnMapAttribute);
+            Type defaultMapKey = typeof(DbColumnMapAttribute);
             var customMap = new Dictionary<string, DbColumnMapAttribute>();
 
             // A column map matters only for record-set results; a map keyed by the result's
@@ -59,13 +58,13 @@ namespace SimplifiedDA
             // stays empty.
             if (isIEnumerableResult || isSelectResult)
             {
-                if (cacheItem.Map.ContainsKey(iresultType))
+                if (cacheItem.Map.ContainsKey(resultTypeDefinition))
                 {
-                    customMap = cacheItem.Map[iresultType];
+                    customMap = cacheItem.Map[resultTypeDefinition];
                 }
-                else if (cacheItem.Map.ContainsKey(check))
+                else if (cacheItem.Map.ContainsKey(defaultMapKey))
                 {
-                    customMap = cacheItem.Map[check];
+                    customMap = cacheItem.Map[defaultMapKey];
                 }
             }
 
@@ -173,10 +172,9 @@ namespace SimplifiedDA
             {
                 if (isIEnumerableResult)
                 {
-                    Type type = typeof(ResultSet<>);
-                    Type enumerableType = type.MakeGenericType(resultType.GetGenericArguments());
+                    Type resultSetType = typeof(ResultSet<>).MakeGenericType(resultType.GetGenericArguments());
                     // The true flag lets Activator reach the internal parameterless constructor.
-                    var item = (IResultSet)Activator.CreateInstance(enumerableType, true);
+                    var item = (IResultSet)Activator.CreateInstance(resultSetType, true);
                     item.Reader = returnValueReader;
                     item.Map = customMap;
                     returnValue = item.Enumerator;
