@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using System.Reflection.Emit;
-using System.Threading;
 using System.ComponentModel;
 
 namespace SimplifiedDA
@@ -83,8 +82,7 @@ namespace SimplifiedDA
         /// <returns>A list which contains the current results.</returns>
         public List<T> ToList()
         {
-            var list = new List<T>(Records);
-            return list;
+            return new List<T>(Records);
         }
 
         /// <summary>
@@ -93,8 +91,7 @@ namespace SimplifiedDA
         /// <returns>An array which contains the current results.</returns>
         public T[] ToArray()
         {
-            var list = ToList();
-            return list.ToArray();
+            return ToList().ToArray();
         }
 
         /// <summary>
@@ -131,7 +128,6 @@ namespace SimplifiedDA
                 bool isPrimitiveStringType = false;
                 PropertyDescriptor[] descriptors = null;
                 PropertyDescriptorCollection descriptorCollection = null;
-                _map = ((IResultSet)this).Map;
 
                 if (_reader.Read())
                 {
@@ -185,8 +181,7 @@ namespace SimplifiedDA
                         {
                             if (isPrimitiveStringType)
                             {
-                                string stringTemp = values[0] is DBNull ? null : (string)values[0];
-                                record = (T)(object)stringTemp;
+                                record = (T)(object)(values[0] is DBNull ? null : (string)values[0]);
                             }
                             else
                             {
@@ -245,8 +240,8 @@ namespace SimplifiedDA
                                                             TypeAttributes.Public);
 
             typeBuilder.AddInterfaceImplementation(type);
-            System.Type attributeType = typeof(SerializableAttribute);
-            System.Reflection.ConstructorInfo attCtor = attributeType.GetConstructor(System.Type.EmptyTypes);
+            Type attributeType = typeof(SerializableAttribute);
+            ConstructorInfo attCtor = attributeType.GetConstructor(Type.EmptyTypes);
             CustomAttributeBuilder builder = new CustomAttributeBuilder(attCtor, new object[] { });
             typeBuilder.SetCustomAttribute(builder);
 
@@ -259,9 +254,7 @@ namespace SimplifiedDA
                                                                     property.PropertyType,
                                                                     FieldAttributes.Private);
 
-                System.Type returnType = property.PropertyType;
-
-                System.Type[] parameterTypes = new System.Type[] { property.PropertyType };
+                Type[] parameterTypes = new Type[] { property.PropertyType };
 
                 PropertyBuilder propertyBuilder = typeBuilder.DefineProperty(property.Name,
                                                                     System.Reflection.PropertyAttributes.HasDefault, property.PropertyType, null);
@@ -271,7 +264,7 @@ namespace SimplifiedDA
                                                MethodAttributes.Public | MethodAttributes.HideBySig |
                                                MethodAttributes.SpecialName | MethodAttributes.Virtual,
                                                property.PropertyType,
-                                               System.Type.EmptyTypes);
+                                               Type.EmptyTypes);
 
                 ILGenerator ilGenerator = getMethodbuilder.GetILGenerator();
                 //push current object instance on the stack
@@ -302,8 +295,7 @@ namespace SimplifiedDA
                 propertyBuilder.SetSetMethod(setMethodbuilder);
             }
 
-            var toReturn = typeBuilder.CreateType();
-            return toReturn;
+            return typeBuilder.CreateType();
         }
         #endregion
     }
