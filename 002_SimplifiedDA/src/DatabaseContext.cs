@@ -22,9 +22,8 @@ namespace SimplifiedDA
 		static DatabaseContext() 
 		{
 			_typeBuilder = BuildType();
-			Type item = typeof (T);
 
-			var attributes = (ConnectionNameAttribute[])item.GetCustomAttributes(typeof(ConnectionNameAttribute), false);
+			var attributes = (ConnectionNameAttribute[])typeof(T).GetCustomAttributes(typeof(ConnectionNameAttribute), false);
 			// Without exactly one attribute the static factory and string stay null and only the
 			// constructors taking a name or a connection can be used.
 			if (attributes.Length == 1)
@@ -398,7 +397,7 @@ namespace SimplifiedDA
 
 		/// <summary>
 		/// Returns instance of T which is generated within constructor using Reflection.Emit.
-		/// All interface methods are implemented to call correqueponded StoredProcedure.
+		/// All interface methods are implemented to call the corresponding StoredProcedure.
 		/// </summary>
 		public T Execute { get { return _instance; } }
 	}

@@ -9,7 +9,7 @@ namespace SimplifiedDA
     /// Describes how one method argument maps to a stored procedure parameter; direction, type and
     /// size come from the argument's declared type.
     /// </summary>
-    [System.AttributeUsage(AttributeTargets.Parameter, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.Parameter, AllowMultiple = false, Inherited = false)]
     public sealed class ParameterAttribute : Attribute
     {
         private class MapItem
